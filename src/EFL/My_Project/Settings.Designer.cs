@@ -5,6 +5,16 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 
 namespace EFL.My{
+	internal sealed partial class MySettings : System.Configuration.ApplicationSettingsBase{
+		private static MySettings defaultInstance = ((MySettings)(System.Configuration.ApplicationSettingsBase.Synchronized(new MySettings())));
+
+		public static MySettings Default {
+			get {
+				return defaultInstance;
+			}
+		}
+	}
+
 	[HideModuleName()]
 	[StandardModule()]
 	[DebuggerNonUserCode()]
