@@ -25,6 +25,7 @@ namespace EFL
         {
             theController = new System.IO.Ports.SerialPort();
             send = new byte[26];
+            theController.ReadTimeout = 2000;
         }
         public void EFLStart(ref string comPort, ref int reply)
         {
@@ -65,6 +66,8 @@ namespace EFL
                 }
                 if (condicion)
                     reply = theController.ReadByte();
+                else
+                    theController.Close();
             }
 
             if (reply == 1)
@@ -91,10 +94,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = theController.ReadByte();
         }
         public void setAcceleration(int acceleration, ref int reply)
@@ -113,11 +117,12 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
 
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = theController.ReadByte();
         }
         public void EFLStop(ref object reply)
@@ -143,10 +148,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = theController.ReadByte();
         }
         public void getInput(int inputNumber, ref int reply)
@@ -164,10 +170,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = theController.ReadByte();
         }
         public void moveAxis(int axis1, int axis2, int axis3, int axis4, int axis5, int axis6, int type, ref int reply)
@@ -448,10 +455,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = Conversions.ToInteger(theController.ReadLine());
         }
         public void getAcceleration(ref int reply)
@@ -464,10 +472,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = Conversions.ToInteger(theController.ReadLine());
         }
         public void setPosition(int axisNumber, Int64 position, ref int reply)
@@ -478,6 +487,18 @@ namespace EFL
             send[0] = 10;
 
             send[1] = (byte)axisNumber;
+            if (axisNumber == 1)
+                xposition = position;
+            else if (axisNumber == 2)
+                yposition = position;
+            else if (axisNumber == 3)
+                zposition = position;
+            else if (axisNumber == 4)
+                aposition = position;
+            else if (axisNumber == 5)
+                bposition = position;
+            else if (axisNumber == 6)
+                cposition = position;
             if (position < 0)
             {
                 send[5] = 1;
@@ -490,10 +511,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = theController.ReadByte();
 
         }
@@ -508,10 +530,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
 
 
 
@@ -575,7 +598,6 @@ namespace EFL
         {
             if (value < 0 || value > 255)
             {
-                Interaction.MsgBox(value);
                 Interaction.MsgBox("Value range is 0-255, out of range!", Microsoft.VisualBasic.MsgBoxStyle.OkOnly, "Error!");
                 return;
             }
@@ -595,10 +617,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = theController.ReadByte();
         }
         public void getEEPROM(int byteNumber, ref int reply)
@@ -614,10 +637,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = (int)theController.ReadByte();
         }
         public void cleanEEPROM(ref int reply)
@@ -654,10 +678,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = theController.ReadByte();
         }
         public void getAnalog(int inputNumber, ref int reply)
@@ -675,10 +700,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = Conversions.ToInteger(theController.ReadLine());
         }
         public void pullUpPin(int pinNumber, int state, ref int reply)
@@ -695,10 +721,11 @@ namespace EFL
             theController.DiscardInBuffer();
             theController.DiscardOutBuffer();
             theController.Write(send, 0, 25);
+            DateTime tiempo1 = DateTime.Now;
             do
             {
 
-            } while (theController.BytesToRead == 0);
+            } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
             reply = Conversions.ToInteger(theController.ReadLine());
         }
     }

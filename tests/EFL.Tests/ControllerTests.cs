@@ -63,6 +63,16 @@ namespace EFL.Tests
             Assert.Equal(1, reply);
             controller.getAcceleration(ref reply);
             Assert.Equal(300, reply);
+
+            // A board that answers the start, then no more: the call times out instead of hanging.
+            using (SerialLink busy = new SerialLink("socat", "PTY,link={0},rawer,echo=0 SYSTEM:\"head -c 25 >/dev/null; printf 1; cat >/dev/null\""))
+            {
+                Controller busyController = new Controller();
+                Start(busyController, busy.Name);
+                AggregateException error = Assert.Throws<AggregateException>(
+                    () => Task.Run(() => busyController.setSpeed(100, ref reply)).Wait(10000));
+                Assert.IsType<TimeoutException>(error.InnerException);
+            }
         }
 
         [Fact]
@@ -90,6 +100,11 @@ namespace EFL.Tests
             controller.moveAxis(0, 0, 0, -69000, 0, 0, 1, ref reply);
             controller.getPosition(4, ref position);
             Assert.Equal(-69000, position);
+
+            controller.setPosition(1, 500, ref reply);
+            controller.moveAxis(800, 0, 0, -69000, 0, 0, 1, ref reply);
+            controller.getPosition(1, ref position);
+            Assert.Equal(800, position);
         }
 
         [Fact]
@@ -174,12 +189,12 @@ namespace EFL.Tests
         }
 
         [Fact]
-        public void SetEEPROMOutOfRangeShowsTwoBoxesAndLeavesTheByte()
+        public void SetEEPROMOutOfRangeShowsOneBoxAndLeavesTheByte()
         {
             controller.setEEPROM(5, 42, ref reply);
             int boxes = MessageBoxes.Count;
             controller.setEEPROM(5, 300, ref reply);
-            Assert.Equal(boxes + 2, MessageBoxes.Count);
+            Assert.Equal(boxes + 1, MessageBoxes.Count);
             controller.getEEPROM(5, ref reply);
             Assert.Equal(42, reply);
         }
