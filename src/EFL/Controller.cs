@@ -542,17 +542,17 @@ namespace EFL
 
 
             if (axisNumber == 1)
-                xposition = (Int64)Math.Round(Conversion.Val(position));
+                xposition = position;
             else if (axisNumber == 2)
-                yposition = (Int64)Math.Round(Conversion.Val(position));
+                yposition = position;
             else if (axisNumber == 3)
-                zposition = (Int64)Math.Round(Conversion.Val(position));
+                zposition = position;
             else if (axisNumber == 4)
-                aposition = (Int64)Math.Round(Conversion.Val(position));
+                aposition = position;
             else if (axisNumber == 5)
-                bposition = (Int64)Math.Round(Conversion.Val(position));
+                bposition = position;
             else if (axisNumber == 6)
-                cposition = (Int64)Math.Round(Conversion.Val(position));
+                cposition = position;
         }
 
         public void waitTime(int millisecond, ref int reply)
@@ -642,7 +642,7 @@ namespace EFL
             {
 
             } while (theController.BytesToRead == 0 && DateTime.Now.Subtract(tiempo1).TotalMilliseconds <= 2000);
-            reply = (int)theController.ReadByte();
+            reply = theController.ReadByte();
         }
         public void cleanEEPROM(ref int reply)
         {

@@ -38,11 +38,6 @@ namespace Microsoft.VisualBasic
             Match number = Regex.Match(InputStr ?? "", @"^\s*[-+]?(\d+\.?\d*|\.\d+)");
             return number.Success ? double.Parse(number.Value, CultureInfo.InvariantCulture) : 0;
         }
-
-        public static double Val(object Expression)
-        {
-            return Val(Convert.ToString(Expression, CultureInfo.InvariantCulture));
-        }
     }
 }
 
