@@ -603,7 +603,7 @@ namespace EFL
             }
 
             // Value araligi 0-255 arasinda olmali.
-            // Address aralýgý Mega icin 0-4095 Uno icin 0-1023.
+            // Address araligi Mega icin 0-4095 Uno icin 0-1023.
 
             for (int i = 0; i <= 25; i++)
                 send[i] = 0;
