@@ -38,7 +38,6 @@ namespace EFL
 
             theController.BaudRate = 57600;
 
-            DateTime tiempo;
             Boolean condicion = false;
             reply = -1;
 
@@ -56,9 +55,7 @@ namespace EFL
                 condicion = true;
                 while (theController.BytesToRead == 0)
                 {
-                    tiempo = DateTime.Now;
-                    TimeSpan span = tiempo.Subtract(tiempo1);
-                    if (span.Duration().TotalMilliseconds > 2000)
+                    if (DateTime.Now.Subtract(tiempo1).Duration().TotalMilliseconds > 2000)
                     {
                         condicion = false;
                         break;
